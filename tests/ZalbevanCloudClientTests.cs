@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using Xunit;
 using Zalbevan.Cloud;
@@ -68,5 +70,26 @@ public class ZalbevanCloudClientTests
         Assert.Null(Assert.IsType<ZalbevanLoginStatusChangedEventArgs>(NextEvent(client, client.LogoutAsync)).UserData);
         Assert.False(client.TryGetUserDataFromCache(out var cached));
         Assert.Null(cached);
+    }
+
+    [Fact]
+    public void StartThatCannotCreateTheApplicationFailsOnceAndFindsNoCachedUser()
+    {
+        SignIn("ada");
+        var settings = Path.Combine(AppContext.BaseDirectory, "msalsettings.json");
+        File.Move(settings, settings + ".away");
+        try
+        {
+            var client = new ZalbevanCloudClient();
+            var raised = new List<EventArgs>();
+            client.LoginStatusChanged += (sender, e) => raised.Add(e);
+            client.LoginFailed += (sender, e) => raised.Add(e);
+            client.Start();
+            Assert.IsType<ZalbevanLoginFailedEventArgs>(Assert.Single(raised));
+        }
+        finally
+        {
+            File.Move(settings + ".away", settings);
+        }
     }
 }
