@@ -137,10 +137,10 @@ namespace Zalbevan.Cloud
 
             var idToken = ParseIdToken(result.IdToken);
             // Any claim missing from the identity token leaves its field null.
-            var firstName = idToken["given_name"]?.ToString() ?? null;
-            var lastName = idToken["family_name"]?.ToString() ?? null;
+            var firstName = idToken["given_name"]?.ToString();
+            var lastName = idToken["family_name"]?.ToString();
             var displayName = idToken["name"]?.ToString();
-            var emailAddress = idToken["email"]?.ToString() ?? null;
+            var emailAddress = idToken["email"]?.ToString();
             // The account id comes from the authentication result, not the token claims.
             var accountId = result.UniqueId;
 
